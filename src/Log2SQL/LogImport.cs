@@ -183,9 +183,9 @@ namespace Log2SQL
 
         protected void SQLCreateTable(string tableName, string[] fields)
         {
-            // Every column is varchar(255). Field names are bracket-quoted with "]" doubled, so a
-            // field a]b becomes [a]]b].
-            string cmdTxt = "CREATE TABLE " + tableName + " ( ";
+            // Every column is varchar(255). The table and field names are bracket-quoted with "]"
+            // doubled, so a field a]b becomes [a]]b].
+            string cmdTxt = "CREATE TABLE [" + tableName.Replace("]", "]]") + "] ( ";
             foreach (string f in fields)
             {
                 cmdTxt += "[" + f.Replace("]", "]]") + "] varchar(255), ";
@@ -210,17 +210,17 @@ namespace Log2SQL
         protected void SQLInsertValues(string tableName, string[] values)
         {
             string strTemp;
-            string cmdTxt = "INSERT INTO " + tableName + " VALUES (";
+            string cmdTxt = "INSERT INTO [" + tableName.Replace("]", "]]") + "] VALUES (";
             foreach (string values2 in values)
             {
-                // Quotes are doubled first, then the value is trimmed and cut to 255 characters to
-                // fit the varchar(255) columns. A 300-character value keeps only its first 255.
-                strTemp = values2.Replace("'", "''").Trim();
+                // The value is trimmed and cut to 255 characters to fit the varchar(255) columns,
+                // then its quotes are doubled. A 300-character value keeps only its first 255.
+                strTemp = values2.Trim();
                 if (strTemp.Length >255)
                 {
                     strTemp = strTemp.Substring(0, 255);
                 }
-                cmdTxt += "'" + strTemp + "', ";
+                cmdTxt += "'" + strTemp.Replace("'", "''") + "', ";
             }
             cmdTxt = cmdTxt.Substring(0, cmdTxt.Length - 2);
             cmdTxt += ")";

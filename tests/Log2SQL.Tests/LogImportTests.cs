@@ -47,8 +47,8 @@ namespace Log2SQL.Tests
 
             Assert.Equal("4 lines imported.", form.Controls.Find("labelStatus", true)[0].Text);
             string text = File.ReadAllText(script);
-            Assert.Single(System.Text.RegularExpressions.Regex.Matches(text, "CREATE TABLE Log "));
-            Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(text, "INSERT INTO Log VALUES").Count);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(text, "CREATE TABLE \\[Log] "));
+            Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(text, "INSERT INTO \\[Log] VALUES").Count);
             form.Close();
         }
 
@@ -58,15 +58,15 @@ namespace Log2SQL.Tests
             string script = Path.GetTempFileName();
             NCSALogImport import = ScriptImport(script);
             import.PutAllInOneTable = false;
-            string longRequest = new string('x', 300);
+            string longRequest = new string('x', 254) + "'" + new string('x', 45);
 
             Assert.Equal(2, import.Import(WriteLogs(Line1, "h o'brien u [d] \"" + longRequest + "\" 200 1")));
 
             string[] lines = File.ReadAllLines(script);
-            Assert.Equal("CREATE TABLE Log0 ( [host] varchar(255), [rfc931] varchar(255), [username] varchar(255), [request-date] varchar(255), [request] varchar(255), [statuscode] varchar(255), [bytes] varchar(255))", lines[1]);
-            Assert.Equal("INSERT INTO Log0 VALUES ('127.0.0.1', '-', 'frank', '10/Oct/2000:13:55:36 -0700', 'GET /apache_pb.gif HTTP/1.0', '200', '2326')", lines[3]);
-            Assert.StartsWith("CREATE TABLE Log1 (", lines[5]);
-            Assert.Equal("INSERT INTO Log1 VALUES ('h', 'o''brien', 'u', 'd', '" + longRequest.Substring(0, 255) + "', '200', '1')", lines[7]);
+            Assert.Equal("CREATE TABLE [Log0] ( [host] varchar(255), [rfc931] varchar(255), [username] varchar(255), [request-date] varchar(255), [request] varchar(255), [statuscode] varchar(255), [bytes] varchar(255))", lines[1]);
+            Assert.Equal("INSERT INTO [Log0] VALUES ('127.0.0.1', '-', 'frank', '10/Oct/2000:13:55:36 -0700', 'GET /apache_pb.gif HTTP/1.0', '200', '2326')", lines[3]);
+            Assert.StartsWith("CREATE TABLE [Log1] (", lines[5]);
+            Assert.Equal("INSERT INTO [Log1] VALUES ('h', 'o''brien', 'u', 'd', '" + new string('x', 254) + "''', '200', '1')", lines[7]);
         }
 
         [Fact]
