@@ -211,11 +211,11 @@ namespace Log2SQL
         {
             string strTemp;
             string cmdTxt = "INSERT INTO [" + tableName.Replace("]", "]]") + "] VALUES (";
-            foreach (string values2 in values)
+            foreach (string value in values)
             {
                 // The value is trimmed and cut to 255 characters to fit the varchar(255) columns,
                 // then its quotes are doubled. A 300-character value keeps only its first 255.
-                strTemp = values2.Trim();
+                strTemp = value.Trim();
                 if (strTemp.Length >255)
                 {
                     strTemp = strTemp.Substring(0, 255);
