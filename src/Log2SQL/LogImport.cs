@@ -351,9 +351,9 @@ namespace Log2SQL
 
                 if (UpdateOverallProgress != null)
                 {
-                    // 100 * currFile / filenames.Length is integer division before Math.Round, so
-                    // 1 of 3 files reports 33.
-                    byte val = (byte)(Math.Round((double)(100 * currFile / filenames.Length)));
+                    // 100 * currFile / filenames.Length is integer division, so 1 of 3 files
+                    // reports 33.
+                    byte val = (byte)(100 * currFile / filenames.Length);
                     UpdateOverallProgress(val);
                 }
             }
