@@ -149,7 +149,6 @@ namespace Log2SQL
             }
             else if (_logImportMode == ImportMode.SQLImport)
             {
-                string connStr;
                 SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
                 builder.DataSource = _sqlServerName ?? "";
                 builder.InitialCatalog = _databaseName ?? "";
@@ -162,20 +161,17 @@ namespace Log2SQL
                 {
                     builder.IntegratedSecurity = true;
                 }
-                connStr = builder.ConnectionString;
-                _cn = new SqlConnection(connStr);
+                _cn = new SqlConnection(builder.ConnectionString);
                 _cmd = new SqlCommand();
                 _cmd.Connection = _cn;
             }
             else if (_logImportMode == ImportMode.MDBImport)
             {
-                string connStr;
                 OleDbConnectionStringBuilder builder = new OleDbConnectionStringBuilder();
                 builder.Provider = "Microsoft.Jet.OLEDB.4.0";
                 builder.DataSource = _mdbFilePath ?? "";
-                connStr = builder.ConnectionString;
 
-                _cn = new OleDbConnection(connStr);
+                _cn = new OleDbConnection(builder.ConnectionString);
                 _cmd = new OleDbCommand();
                 _cmd.Connection = _cn;
             }
